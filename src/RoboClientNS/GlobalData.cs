@@ -44,9 +44,7 @@ namespace RoboClientNS
             writer.WriteLine(DateTime.Now.ToString() + "\n\n##" + prefix +"TYPE>>\n" + exception.GetType().FullName +"\n\n##" + prefix +"MESSAGE>>\n" + exception.Message +
                                  "\n\n##" + prefix + "SOURCE>>\n" + exception.Source + "\n\n##" + prefix + "STACKTRACE>>\n" + exception.StackTrace);
 
-            // Every nested cause is labelled "INNER_", however deep, because the prefix is
-            // replaced rather than extended.
-            if (exception.InnerException != null) { WriteException(writer, exception.InnerException, "INNER_"); }
+            if (exception.InnerException != null) { WriteException(writer, exception.InnerException, prefix + "INNER_"); }
         }
         public static void WriteToLog(string message)
         {
@@ -54,8 +52,7 @@ namespace RoboClientNS
             lock (synchronizedLogAccess)
             {
                 StreamWriter logFile = File.AppendText(Path.Combine(Application.StartupPath,@"rcLog.txt"));
-                // The message follows the timestamp with no separator.
-                logFile.WriteLine(DateTime.Now.ToString() + message);
+                logFile.WriteLine(DateTime.Now.ToString() + " " + message);
                 logFile.Close();
                 logFile.Dispose();
             }
