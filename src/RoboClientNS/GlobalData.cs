@@ -13,7 +13,7 @@ namespace RoboClientNS
 {
     public static class GlobalData   
     {
-        public static void CreateApplicationEnvironment(GlobalData.UICallback uc)
+        public static void CreateApplicationEnvironment(UICallback uc)
         {
             // Setting this before the UI callback runs means service points created afterwards
             // send request bodies at once, without waiting for a 100-Continue reply.
